@@ -25,6 +25,8 @@ namespace huskervu {
 		private System.Windows.Forms.MenuItem menuMidiInput;
 		private System.Windows.Forms.MenuItem menuMidiOutput;
 		private System.Windows.Forms.MenuItem menuFont;
+		private System.Windows.Forms.MenuItem menuItem5;
+		private System.Windows.Forms.MenuItem menuItem6;
 		private System.Windows.Forms.MenuItem menuSep1;
 		private System.Windows.Forms.MenuItem menuExit;
 		private System.Windows.Forms.MenuItem menuSep2;
@@ -322,6 +324,8 @@ namespace huskervu {
 			this.menuMidiOutput_None = new System.Windows.Forms.MenuItem();
 			this.menuSep1 = new System.Windows.Forms.MenuItem();
 			this.menuFont = new System.Windows.Forms.MenuItem();
+			this.menuItem5 = new System.Windows.Forms.MenuItem();
+			this.menuItem6 = new System.Windows.Forms.MenuItem();
 			this.menuTransparent = new System.Windows.Forms.MenuItem();
 			this.menuOnTop = new System.Windows.Forms.MenuItem();
 			this.menuSep2 = new System.Windows.Forms.MenuItem();
@@ -374,6 +378,8 @@ namespace huskervu {
 																						 this.menuMidiOutput,
 																						 this.menuSep1,
 																						 this.menuFont,
+																						 this.menuItem5,
+																						 this.menuItem6,
 																						 this.menuTransparent,
 																						 this.menuOnTop,
 																						 this.menuResetWindow,
@@ -420,27 +426,39 @@ namespace huskervu {
 			this.menuFont.Text = "Set Font";
 			this.menuFont.Click += new System.EventHandler(this.menuItemFont_Click);
 			// 
+			// menuItem5
+			// 
+			this.menuItem5.Index = 4;
+			this.menuItem5.Text = "Text Color";
+			this.menuItem5.Click += new System.EventHandler(this.menuItem5_Click);
+			// 
+			// menuItem6
+			// 
+			this.menuItem6.Index = 5;
+			this.menuItem6.Text = "Background Color";
+			this.menuItem6.Click += new System.EventHandler(this.menuItem6_Click);
+			// 
 			// menuTransparent
 			// 
-			this.menuTransparent.Index = 4;
+			this.menuTransparent.Index = 6;
 			this.menuTransparent.Text = "Transparent";
 			this.menuTransparent.Click += new System.EventHandler(this.menuTransparent_Click);
 			// 
 			// menuOnTop
 			// 
 			this.menuOnTop.Checked = true;
-			this.menuOnTop.Index = 5;
+			this.menuOnTop.Index = 7;
 			this.menuOnTop.Text = "Always On Top";
 			this.menuOnTop.Click += new System.EventHandler(this.menuOnTop_Click);
 			// 
 			// menuSep2
 			// 
-			this.menuSep2.Index = 7;
+			this.menuSep2.Index = 9;
 			this.menuSep2.Text = "-";
 			// 
 			// menuExit
 			// 
-			this.menuExit.Index = 8;
+			this.menuExit.Index = 10;
 			this.menuExit.Text = "Exit";
 			this.menuExit.Click += new System.EventHandler(this.menuExit_Click);
 			// 
@@ -450,7 +468,7 @@ namespace huskervu {
 			// 
 			// menuResetWindow
 			// 
-			this.menuResetWindow.Index = 6;
+			this.menuResetWindow.Index = 8;
 			this.menuResetWindow.Text = "Reset Window Position";
 			this.menuResetWindow.Click += new System.EventHandler(this.menuResetWindow_Click);
 			// 
@@ -548,6 +566,9 @@ namespace huskervu {
 			g_midiInput.Open(iDevice);
 			g_midiInput.SysExReceived+=new Multimedia.Midi.SysExEventHandler(g_midiInput_SysEx);
 			g_midiInput.SysExHeaderErrorOccurred+=new Multimedia.Midi.SysExHeaderErrorHandler(g_midiInput_SysExError);
+			if (g_midiOutput!=null){
+				g_midiInput.Connect(g_midiOutput);
+			}
 			// Handlers are attached before Start so that no SysEx arrives before they are in
 			// place.
 			g_midiInput.Start();
@@ -556,8 +577,7 @@ namespace huskervu {
 		private void fnSetMidiOutput(int iDevice){
 			g_midiOutput=new Multimedia.Midi.OutputDevice(this.components,iDevice);
 			g_midiOutput.Open(iDevice);
-			// Passthrough is wired only if an input is already open. Choosing the input after the
-			// output leaves the two unconnected.
+			// Passthrough is wired here if an input is already open, else by fnSetMidiInput.
 			if (g_midiInput!=null){
 				g_midiInput.Connect(g_midiOutput);
 			}
