@@ -5,14 +5,6 @@ using Xunit;
 using huskervu;
 
 public class MidiTests : FormTest {
-	private byte[] PortBytes(string sPort){
-		using (FileStream fs=new FileStream(Path.Combine(g_sPorts,sPort),FileMode.Open,FileAccess.Read,FileShare.ReadWrite)){
-			byte[] bytes=new byte[fs.Length];
-			fs.Read(bytes,0,bytes.Length);
-			return bytes;
-		}
-	}
-
 	[Fact]
 	public void TheMenusListTheFolderPortsAndCheckTheChosenOne(){
 		frmMain frm=Start();
@@ -67,25 +59,18 @@ public class MidiTests : FormTest {
 		Assert.True(Item(menuInput,"none").Checked);
 	}
 
-	[Fact]
-	public void TheInputPassesThroughToTheOutputChosenAfterIt(){
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void TheInputPassesThroughToTheOutputWhicheverWasChosenFirst(bool bOutputFirst){
 		frmMain frm=Start();
-		Item(Item(frm.ContextMenu,"Midi Input"),"a").PerformClick();
-		Item(Item(frm.ContextMenu,"Midi Output"),"x").PerformClick();
-
-		Append("a.in",0x90,0x3C,0x40);
-
-		Assert.True(Pump(() => PortBytes("x.out").SequenceEqual(new byte[] { 0x90,0x3C,0x40 })));
-	}
-
-	[Fact]
-	public void TheInputPassesThroughToTheOutputChosenBeforeIt(){
-		frmMain frm=Start();
-		Item(Item(frm.ContextMenu,"Midi Output"),"x").PerformClick();
-		Item(Item(frm.ContextMenu,"Midi Input"),"b").PerformClick();
+		MenuItem menuInput=Item(Item(frm.ContextMenu,"Midi Input"),"b");
+		MenuItem menuOutput=Item(Item(frm.ContextMenu,"Midi Output"),"x");
+		(bOutputFirst ? menuOutput : menuInput).PerformClick();
+		(bOutputFirst ? menuInput : menuOutput).PerformClick();
 
 		Append("b.in",0x90,0x3C,0x40);
 
-		Assert.True(Pump(() => PortBytes("x.out").SequenceEqual(new byte[] { 0x90,0x3C,0x40 })));
+		Assert.True(Pump(() => File.ReadAllBytes(Path.Combine(g_sPorts,"x.out")).SequenceEqual(new byte[] { 0x90,0x3C,0x40 })));
 	}
 }
