@@ -39,9 +39,10 @@ public class MidiTests : FormTest {
 
 		Append("a.in",SysEx(0x13,0,"Wrong"));
 		Append("a.in",SysEx(0x12,108,"12345"));
-		Append("a.in",SysEx(0x12,107,"Right"));
+		Append("a.in",SysEx(0x12,56,"Right"));
 
-		Assert.True(Pump(() => Line(frm,2).EndsWith("Right")));
+		Assert.True(Pump(() => Line(frm,2).StartsWith("Right")));
+		Assert.DoesNotContain("12345",Line(frm,2));
 		Assert.DoesNotContain("Wrong",Line(frm,1));
 		Assert.EndsWith(" huskervu*",Line(frm,1));
 	}
