@@ -59,9 +59,6 @@ namespace Multimedia.Midi {
 		}
 
 		public void Start(){
-			if (g_bReading){
-				return;
-			}
 			g_fsPort.Seek(0,SeekOrigin.End);
 			g_bReading=true;
 			g_thrRead=new Thread(fnRead) { IsBackground=true };
