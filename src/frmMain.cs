@@ -159,11 +159,11 @@ namespace huskervu {
 			bool bRet=false;
 			try{
 
-				RegistryKey rkKey=regUser.OpenSubKey("Software",true);
-				rkKey.CreateSubKey("husker");
-				RegistryKey rkHusker=rkKey.OpenSubKey("husker",true);
-				rkHusker.CreateSubKey("huskervu");
-				RegistryKey rkHuskervu=rkHusker.OpenSubKey("huskervu",true);
+				using RegistryKey rkKey=regUser.OpenSubKey("Software",true);
+				rkKey.CreateSubKey("husker").Close();
+				using RegistryKey rkHusker=rkKey.OpenSubKey("husker",true);
+				rkHusker.CreateSubKey("huskervu").Close();
+				using RegistryKey rkHuskervu=rkHusker.OpenSubKey("huskervu",true);
 				rkHuskervu.SetValue("Version","1.0.1");
 				
 				rkHuskervu.SetValue("FontName",lblLine1.Font.Name);
@@ -214,9 +214,9 @@ namespace huskervu {
 			// Any missing value or parse failure jumps past the rest of the reads. The defaults
 			// above then stand for every value not yet read, and bRet stays false.
 			try{
-				RegistryKey rkKey=regUser.OpenSubKey("Software",false);
-				RegistryKey rkHusker=rkKey.OpenSubKey("husker",false);
-				RegistryKey rkHuskervu=rkHusker.OpenSubKey("huskervu",true);
+				using RegistryKey rkKey=regUser.OpenSubKey("Software",false);
+				using RegistryKey rkHusker=rkKey.OpenSubKey("husker",false);
+				using RegistryKey rkHuskervu=rkHusker.OpenSubKey("huskervu",true);
 				
 				// Convert.ToInt16 limits stored positions and sizes to -32768..32767. A value
 				// outside that range throws and falls back to the defaults.
@@ -267,13 +267,21 @@ namespace huskervu {
 			lblLine2.Font=fNew;
 
 
+			// A saved port that is no longer listed (unplugged) falls back to 'none', so the next
+			// save corrects it.
+			if (iMidiIn >= menuMidiInput.MenuItems.Count-1){
+				iMidiIn=-1;
+			}
+			if (iMidiOut >= menuMidiOutput.MenuItems.Count-1){
+				iMidiOut=-1;
+			}
+
 			//check appropriate menu item (ins)
 			if (iMidiIn > -1){
 				fnSetMidiInput(iMidiIn);
 			}
 			// MidiIn is -1 for 'none', so the index + 1 maps it to the 'none' item at index 0 and
-			// device n to item n+1. A stored device number higher than the current port count
-			// throws here.
+			// device n to item n+1.
 			menuMidiInput.MenuItems[iMidiIn+1].Checked=true;
 
 

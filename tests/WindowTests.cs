@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -112,5 +113,16 @@ public class WindowTests : FormTest {
 		Assert.True(Item(Item(frm.ContextMenu,"Midi Output"),"x").Checked);
 		Append("b.in",SysEx(0x12,0,"again"));
 		Assert.True(Pump(() => Line(frm,1).StartsWith("again")));
+
+		// Saved ports that are gone at the next start fall back to none, and that is saved.
+		frm.Close();
+		File.Delete(Path.Combine(g_sPorts,"b.in"));
+		File.Delete(Path.Combine(g_sPorts,"x.out"));
+		frm=Start();
+		Assert.EndsWith(" huskervu*",Line(frm,1));
+		Assert.True(Item(Item(frm.ContextMenu,"Midi Input"),"none").Checked);
+		Assert.True(Item(Item(frm.ContextMenu,"Midi Output"),"none").Checked);
+		frm.Close();
+		Assert.Equal(-1,Registry.CurrentUser.OpenSubKey(@"Software\husker\huskervu").GetValue("MidiIn"));
 	}
 }
