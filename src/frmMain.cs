@@ -25,8 +25,8 @@ namespace huskervu {
 		private System.Windows.Forms.MenuItem menuMidiInput;
 		private System.Windows.Forms.MenuItem menuMidiOutput;
 		private System.Windows.Forms.MenuItem menuFont;
-		private System.Windows.Forms.MenuItem menuItem5;
-		private System.Windows.Forms.MenuItem menuItem6;
+		private System.Windows.Forms.MenuItem menuTextColor;
+		private System.Windows.Forms.MenuItem menuBackgroundColor;
 		private System.Windows.Forms.MenuItem menuSep1;
 		private System.Windows.Forms.MenuItem menuExit;
 		private System.Windows.Forms.MenuItem menuSep2;
@@ -332,8 +332,8 @@ namespace huskervu {
 			this.menuMidiOutput_None = new System.Windows.Forms.MenuItem();
 			this.menuSep1 = new System.Windows.Forms.MenuItem();
 			this.menuFont = new System.Windows.Forms.MenuItem();
-			this.menuItem5 = new System.Windows.Forms.MenuItem();
-			this.menuItem6 = new System.Windows.Forms.MenuItem();
+			this.menuTextColor = new System.Windows.Forms.MenuItem();
+			this.menuBackgroundColor = new System.Windows.Forms.MenuItem();
 			this.menuTransparent = new System.Windows.Forms.MenuItem();
 			this.menuOnTop = new System.Windows.Forms.MenuItem();
 			this.menuSep2 = new System.Windows.Forms.MenuItem();
@@ -386,8 +386,8 @@ namespace huskervu {
 																						 this.menuMidiOutput,
 																						 this.menuSep1,
 																						 this.menuFont,
-																						 this.menuItem5,
-																						 this.menuItem6,
+																						 this.menuTextColor,
+																						 this.menuBackgroundColor,
 																						 this.menuTransparent,
 																						 this.menuOnTop,
 																						 this.menuResetWindow,
@@ -434,17 +434,17 @@ namespace huskervu {
 			this.menuFont.Text = "Set Font";
 			this.menuFont.Click += new System.EventHandler(this.menuItemFont_Click);
 			// 
-			// menuItem5
+			// menuTextColor
 			// 
-			this.menuItem5.Index = 4;
-			this.menuItem5.Text = "Text Color";
-			this.menuItem5.Click += new System.EventHandler(this.menuItem5_Click);
+			this.menuTextColor.Index = 4;
+			this.menuTextColor.Text = "Text Color";
+			this.menuTextColor.Click += new System.EventHandler(this.menuTextColor_Click);
 			// 
-			// menuItem6
+			// menuBackgroundColor
 			// 
-			this.menuItem6.Index = 5;
-			this.menuItem6.Text = "Background Color";
-			this.menuItem6.Click += new System.EventHandler(this.menuItem6_Click);
+			this.menuBackgroundColor.Index = 5;
+			this.menuBackgroundColor.Text = "Background Color";
+			this.menuBackgroundColor.Click += new System.EventHandler(this.menuBackgroundColor_Click);
 			// 
 			// menuTransparent
 			// 
@@ -658,7 +658,7 @@ namespace huskervu {
 		}
 
 
-		private void menuItem5_Click(object sender, System.EventArgs e){
+		private void menuTextColor_Click(object sender, System.EventArgs e){
 			colorDialog1.Color=lblLine2.ForeColor;
 			colorDialog1.ShowDialog(this);
 			this.lblLine1.ForeColor=colorDialog1.Color;
@@ -669,7 +669,7 @@ namespace huskervu {
 		private void notifyIcon1_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e){
 		}
 
-		private void menuItem6_Click(object sender, System.EventArgs e){
+		private void menuBackgroundColor_Click(object sender, System.EventArgs e){
 			colorDialog1.Color=lblLine2.BackColor;
 			colorDialog1.ShowDialog(this);
 			this.lblLine1.BackColor=colorDialog1.Color;
