@@ -205,7 +205,7 @@ namespace huskervu {
 			int iMidiIn=-1;
 			int iMidiOut=-1;
 			string sFontName="Courier New";
-			float fSize=(float)14.25;
+			float fSize=14.25f;
 			string sFontStyle="Bold";
 			string sAlwaysOnTop="True";
 			bool bRet=false;
@@ -524,7 +524,7 @@ namespace huskervu {
 					int iPos=e.Message.Message.ToString()[6];
 					// The payload starts at index 7 and stops one character before the end, which
 					// leaves out the final trailing byte.
-					int iLen=Convert.ToInt16(e.Message.Message.Length-8);
+					int iLen=e.Message.Message.Length-8;
 					string sTemp=e.Message.Message.ToString().Substring(7,iLen);
 					
 					if ((iPos+sTemp.Length)<113){
